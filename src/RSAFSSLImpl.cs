@@ -1,0 +1,38 @@
+using System;
+using BusinessObjects.ThirdParty.BELRALIN.FSSL;
+namespace BusinessObjects.ThirdParty.BELRALIN.FSSL.rsa
+{
+	/// <summary> This is an implementation of FSSL for RSA BSAFE version 3.7
+	/// </summary>
+	
+	public class RSAFSSLImpl:FSSLImpl
+	{
+		public virtual ContextData createContextData(int i, int[] ciphers, string pse_path_arg, string CCLsecurdir_arg, Logger logger)
+		{
+			return new RSAContextData(i, ciphers, pse_path_arg, CCLsecurdir_arg, logger);
+		}
+		
+		/// <summary>
+		/// Builds the same RSAContextData as createContextData, with identical arguments.
+		/// </summary>
+		public virtual ContextData createAnonContextData(int i, int[] ciphers, string pse_path_arg, string CCLsecurdir_arg, Logger logger)
+		{
+			return new RSAContextData(i, ciphers, pse_path_arg, CCLsecurdir_arg, logger);
+		}
+
+        unsafe public RSAFSSLImpl()
+		{
+			CCLCryptFactory* library_ptr = Module1.FSSL_initialise_CCL(Module1.jd);
+			lib_ctx = library_ptr;
+
+			// A null library context is only reported on the console; construction still succeeds
+			// and lib_ctx stays null.
+			if (library_ptr == null)
+			{
+				System.Console.WriteLine("Unable to create library context");
+			}
+		}
+		
+		private unsafe void * lib_ctx;
+	}
+}
