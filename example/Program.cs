@@ -24,10 +24,10 @@ Func<int, string, ContextData> create = (id, pse) => anon
 try
 {
 	ContextData server = create(1, args[0]), client = create(2, null);
-	using Socket listener = new Socket(SocketType.Stream, ProtocolType.Tcp);
+	using Socket listener = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 	listener.Bind(new IPEndPoint(IPAddress.Loopback, 0));
 	listener.Listen(1);
-	Socket socket = new Socket(SocketType.Stream, ProtocolType.Tcp);
+	Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 	socket.Connect(listener.LocalEndPoint);
 	Task<ISSLSocket> accepted = Task.Run(() => server.accept(listener.Accept()));
 	ISSLSocket[] links = Task.WhenAll(accepted, Task.Run(() => client.connect(socket))).GetAwaiter().GetResult();
