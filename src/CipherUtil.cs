@@ -17,7 +17,7 @@ namespace BusinessObjects.ThirdParty.BELRALIN.FSSL.rsa
 	static CipherUtil()
 	{
 		s_anonCiphersMap = new Hashtable();
-		s_anonCiphersMap.Add((int)RSA_WITH_3DES_EDE_CBC_SHA_Fields.value_Renamed, (string)"eAES128");
+		s_anonCiphersMap.Add((int)RSA_WITH_3DES_EDE_CBC_SHA_Fields.value_Renamed, (string)"e3DES");
 		// Seeded from the anonymous map, so anonymous codes also resolve through cipherToString;
 		// entries added below never reach s_anonCiphersMap.
 		s_ciphersMap = new Hashtable(s_anonCiphersMap);

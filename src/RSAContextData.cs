@@ -29,8 +29,11 @@ namespace BusinessObjects.ThirdParty.BELRALIN.FSSL.rsa
 			sbyte * pse_path = (sbyte*) System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(pse_path_arg).ToPointer();
 			sbyte * CCLsecurdir = (sbyte*) System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(CCLsecurdir_arg).ToPointer();
 			GetCCLSymbols();
+			int created = CreateSLLEndPoint(ciphers, pse_path, CCLsecurdir);
+			System.Runtime.InteropServices.Marshal.FreeHGlobal((IntPtr)pse_path);
+			System.Runtime.InteropServices.Marshal.FreeHGlobal((IntPtr)CCLsecurdir);
 			
-			if (CreateSLLEndPoint(ciphers, pse_path, CCLsecurdir) < 0)
+			if (created < 0)
 			{
 				if (m_logger.enable_warn())
 				{

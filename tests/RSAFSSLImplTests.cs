@@ -49,7 +49,7 @@ public class RSAFSSLImplTests
 	[Fact]
 	public void cipherUtilMapsCodesAndTellsAnonymousLists()
 	{
-		Assert.Equal("eAES128", CipherUtil.cipherToString(10));
+		Assert.Equal("e3DES", CipherUtil.cipherToString(10));
 		Assert.Equal("aRSA:eAES128_GCM:mSHA256", CipherUtil.cipherToString(156));
 		Assert.Null(CipherUtil.cipherToString(1234));
 		Assert.Equal("aRSA:eAES128_CBC:mSHA1:aRSA:eAES256_CBC:mSHA1", CipherUtil.cipherSeqToString(new[] { 47, 1234, 53 }));
