@@ -1,10 +1,8 @@
 using System;
 using System.Collections;
-using System.Runtime.InteropServices;
 using System.Text;
 
 using BusinessObjects.ThirdParty.BELRALIN.FSSL;
-using BusinessObjects.ThirdParty.BELRALIN.FSSL.rsa;
 
 namespace BusinessObjects.ThirdParty.BELRALIN.FSSL.rsa
 {
@@ -17,19 +15,19 @@ namespace BusinessObjects.ThirdParty.BELRALIN.FSSL.rsa
 	static CipherUtil()
 	{
 		s_anonCiphersMap = new Hashtable();
-		s_anonCiphersMap.Add((int)RSA_WITH_3DES_EDE_CBC_SHA_Fields.value_Renamed, (string)"e3DES");
+		s_anonCiphersMap.Add(RSA_WITH_3DES_EDE_CBC_SHA_Fields.value_Renamed, "e3DES");
 		// Seeded from the anonymous map, so anonymous codes also resolve through cipherToString;
 		// entries added below never reach s_anonCiphersMap.
 		s_ciphersMap = new Hashtable(s_anonCiphersMap);
-		s_ciphersMap.Add((int)RSA_WITH_AES_256_CBC_SHA_Fields.value_Renamed, (string)"aRSA:eAES256_CBC:mSHA1");
-		s_ciphersMap.Add((int)RSA_WITH_AES_128_GCM_SHA256_Fields.value_Renamed, (string)"aRSA:eAES128_GCM:mSHA256");
-		s_ciphersMap.Add((int)RSA_WITH_AES_128_CBC_SHA_Fields.value_Renamed, (string)"aRSA:eAES128_CBC:mSHA1");
+		s_ciphersMap.Add(RSA_WITH_AES_256_CBC_SHA_Fields.value_Renamed, "aRSA:eAES256_CBC:mSHA1");
+		s_ciphersMap.Add(RSA_WITH_AES_128_GCM_SHA256_Fields.value_Renamed, "aRSA:eAES128_GCM:mSHA256");
+		s_ciphersMap.Add(RSA_WITH_AES_128_CBC_SHA_Fields.value_Renamed, "aRSA:eAES128_CBC:mSHA1");
 	}
 
 	public static string cipherToString(int cipher)
 	{
 		// Unknown codes yield null rather than throwing.
-		return ((s_ciphersMap.Contains((int)cipher)) ? s_ciphersMap[(int)cipher] as string : default(string));
+		return ((s_ciphersMap.Contains(cipher)) ? s_ciphersMap[cipher] as string : null);
 	}
 
 	public static string cipherSeqToString(int[] seq)
@@ -56,20 +54,18 @@ namespace BusinessObjects.ThirdParty.BELRALIN.FSSL.rsa
 		return sequenceString.ToString();
 	}
 
-	[return : MarshalAsAttribute(UnmanagedType.U1)]
 	public static bool anonCiphers(int[] seq)
 	{
 	int[]	theSeq = FSSL.FSSL.ADH_ciphers;
 	bool found = false;
-	int[]	toTest = seq;
-	int	seqLen = toTest.Length;
+	int	seqLen = seq.Length;
 	int theSeqLen = theSeq.Length;
 	int i;
 	int j;
 
 		for(i = 0; i < seqLen; ++i)
 		{
-		int cipher = toTest[i];
+		int cipher = seq[i];
 
 			found = false;
 			for(j = 0; j < theSeqLen && !found; ++j)

@@ -1,10 +1,8 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
-using System.Runtime.InteropServices;
 
 using BusinessObjects.ThirdParty.BELRALIN.FSSL;
-using BusinessObjects.ThirdParty.BELRALIN.FSSL.rsa;
 
 namespace BusinessObjects.ThirdParty.BELRALIN.FSSL.rsa
 {
@@ -59,7 +57,7 @@ namespace BusinessObjects.ThirdParty.BELRALIN.FSSL.rsa
 	/// <summary>
 	/// Only the disposing path closes the socket; a false argument releases nothing here.
 	/// </summary>
-	protected virtual void Dispose([MarshalAsAttribute(UnmanagedType.U1)] bool disposing)
+	protected virtual void Dispose(bool disposing)
 	{
 		if (disposing)
 		{
