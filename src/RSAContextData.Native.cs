@@ -18,7 +18,7 @@ namespace BusinessObjects.ThirdParty.BELRALIN.FSSL.rsa
 		
 		/// <summary> Makes the native context into ctx_; a negative result when the library refuses.
 		/// </summary>
-		private unsafe int CreateSLLEndPoint(int[] ciphers, sbyte* pse_path, sbyte* CCLsecurdir)
+		private unsafe int CreateSSLEndPoint(int[] ciphers, sbyte* pse_path, sbyte* CCLsecurdir)
 		{
 			ctx_ = Module1.SSL_CTX_new(m_factory, ciphers, pse_path, CCLsecurdir);
 			return (ctx_ == null) ? -1 : 0;

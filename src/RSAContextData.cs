@@ -29,7 +29,7 @@ namespace BusinessObjects.ThirdParty.BELRALIN.FSSL.rsa
 			sbyte * pse_path = (sbyte*) System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(pse_path_arg).ToPointer();
 			sbyte * CCLsecurdir = (sbyte*) System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(CCLsecurdir_arg).ToPointer();
 			GetCCLSymbols();
-			int created = CreateSLLEndPoint(ciphers, pse_path, CCLsecurdir);
+			int created = CreateSSLEndPoint(ciphers, pse_path, CCLsecurdir);
 			System.Runtime.InteropServices.Marshal.FreeHGlobal((IntPtr)pse_path);
 			System.Runtime.InteropServices.Marshal.FreeHGlobal((IntPtr)CCLsecurdir);
 			
