@@ -13,14 +13,14 @@ namespace BusinessObjects.ThirdParty.BELRALIN.FSSL.rsa
 		
 		private unsafe void GetCCLSymbols()
 		{
-			m_factory = Module1.FSSL_initialise_CCL(Module1.jd);
+			m_factory = CCL.FSSL_initialise_CCL(CCL.jd);
 		}
 		
 		/// <summary> Makes the native context into ctx_; a negative result when the library refuses.
 		/// </summary>
 		private unsafe int CreateSSLEndPoint(int[] ciphers, sbyte* pse_path, sbyte* CCLsecurdir)
 		{
-			ctx_ = Module1.SSL_CTX_new(m_factory, ciphers, pse_path, CCLsecurdir);
+			ctx_ = CCL.SSL_CTX_new(m_factory, ciphers, pse_path, CCLsecurdir);
 			return (ctx_ == null) ? -1 : 0;
 		}
 		
@@ -31,7 +31,7 @@ namespace BusinessObjects.ThirdParty.BELRALIN.FSSL.rsa
 			{
 				if (ctx_ != null)
 				{
-					Module1.SSL_CTX_free(ctx_);
+					CCL.SSL_CTX_free(ctx_);
 					ctx_ = null;
 				}
 			}

@@ -22,7 +22,7 @@ namespace BusinessObjects.ThirdParty.BELRALIN.FSSL.rsa
 
         unsafe public RSAFSSLImpl()
 		{
-			CCLCryptFactory* library_ptr = Module1.FSSL_initialise_CCL(Module1.jd);
+			CCLCryptFactory* library_ptr = CCL.FSSL_initialise_CCL(CCL.jd);
 			lib_ctx = library_ptr;
 
 			// A null library context is only reported on the console; construction still succeeds

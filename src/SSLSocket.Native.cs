@@ -11,14 +11,14 @@ namespace BusinessObjects.ThirdParty.BELRALIN.FSSL.rsa
 	/// </summary>
 	public unsafe virtual void connect()
 	{
-		m_ssl = Module1.SSL_new(m_ctx, m_socket);
-		established(Module1.SSL_connect(m_ssl));
+		m_ssl = CCL.SSL_new(m_ctx, m_socket);
+		established(CCL.SSL_connect(m_ssl));
 	}
 
 	public unsafe virtual void accept()
 	{
-		m_ssl = Module1.SSL_new(m_ctx, m_socket);
-		established(Module1.SSL_accept(m_ssl));
+		m_ssl = CCL.SSL_new(m_ctx, m_socket);
+		established(CCL.SSL_accept(m_ssl));
 	}
 
 	private void established(int result)
@@ -34,7 +34,7 @@ namespace BusinessObjects.ThirdParty.BELRALIN.FSSL.rsa
 	{
 		if (m_ssl != null)
 		{
-			Module1.SSL_free(m_ssl);
+			CCL.SSL_free(m_ssl);
 			m_ssl = null;
 		}
 		m_socket.Close();

@@ -17,7 +17,7 @@ public struct SSL_CTX { }
 public struct SSL_CONN { }
 public struct BIO_CONN { }
 
-public static unsafe class Module1
+public static unsafe class CCL
 {
 	// The host's data handed to the library's initialisation; unused here.
 	public static int jd;
