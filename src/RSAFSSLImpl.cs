@@ -7,17 +7,17 @@ namespace BusinessObjects.ThirdParty.BELRALIN.FSSL.rsa
 	
 	public class RSAFSSLImpl:FSSLImpl
 	{
-		public virtual ContextData createContextData(int i, int[] ciphers, string pse_path_arg, string CCLsecurdir_arg, Logger logger)
+		public virtual ContextData createContextData(int id, int[] ciphers, string pse_path_arg, string CCLsecurdir_arg, Logger logger)
 		{
-			return new RSAContextData(i, ciphers, pse_path_arg, CCLsecurdir_arg, logger);
+			return new RSAContextData(id, ciphers, pse_path_arg, CCLsecurdir_arg, logger);
 		}
 		
 		/// <summary>
 		/// Builds the same RSAContextData as createContextData, with identical arguments.
 		/// </summary>
-		public virtual ContextData createAnonContextData(int i, int[] ciphers, string pse_path_arg, string CCLsecurdir_arg, Logger logger)
+		public virtual ContextData createAnonContextData(int id, int[] ciphers, string pse_path_arg, string CCLsecurdir_arg, Logger logger)
 		{
-			return new RSAContextData(i, ciphers, pse_path_arg, CCLsecurdir_arg, logger);
+			return new RSAContextData(id, ciphers, pse_path_arg, CCLsecurdir_arg, logger);
 		}
 
         unsafe public RSAFSSLImpl()

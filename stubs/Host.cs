@@ -8,8 +8,8 @@ namespace BusinessObjects.ThirdParty.BELRALIN.FSSL
 {
 	public interface FSSLImpl
 	{
-		ContextData createContextData(int i, int[] ciphers, string pse_path_arg, string CCLsecurdir_arg, Logger logger);
-		ContextData createAnonContextData(int i, int[] ciphers, string pse_path_arg, string CCLsecurdir_arg, Logger logger);
+		ContextData createContextData(int id, int[] ciphers, string pse_path_arg, string CCLsecurdir_arg, Logger logger);
+		ContextData createAnonContextData(int id, int[] ciphers, string pse_path_arg, string CCLsecurdir_arg, Logger logger);
 	}
 
 	public interface ContextData
