@@ -1,6 +1,6 @@
 namespace BusinessObjects.ThirdParty.BELRALIN.FSSL.rsa
 {
-	/// <summary> *  The half of RSAContextData that calls the native CCL library
+	/// <summary> The half of RSAContextData that calls the native CCL library
 	/// </summary>
 	public partial class RSAContextData
 	{

@@ -4,7 +4,7 @@ using BusinessObjects.ThirdParty.BELRALIN.FSSL;
 using BusinessObjects.ThirdParty.OMG.CORBA;
 namespace BusinessObjects.ThirdParty.BELRALIN.FSSL.rsa
 {
-	/// <summary> *  RSA version of ContextData
+	/// <summary> RSA version of ContextData
 	/// </summary>
 	public partial class RSAContextData:ContextData, System.IDisposable
 	{
